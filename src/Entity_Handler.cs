@@ -304,7 +304,7 @@ namespace Entity_Functions
 
             Point3d centroid = solid.MassProperties.Centroid;
             // Each offset is the centroid coordinate minus the rounded size on the same axis. With
-            // centroid X of 50 and length 100 the field is X-050.
+            // centroid X of 50 and length 100 the field is X-0050.
             double xl = Math.Round(centroid.X - length);
             double yw = Math.Round(centroid.Y - width);
             double zh = Math.Round(centroid.Z - height);
