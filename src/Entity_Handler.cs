@@ -123,9 +123,9 @@ namespace Entity_Functions
         {
             Database db = HostApplicationServices.WorkingDatabase;
             List<ObjectId> oids = new List<ObjectId>();
-            // Not in a using block: the finally clause commits it even when an exception escapes,
-            // so any changes made before the failure are kept.
-            Transaction trans = db.TransactionManager.StartTransaction();
+            // Disposed when the method ends; the finally clause commits it first, even when an
+            // exception escapes, so any changes made before the failure are kept.
+            using Transaction trans = db.TransactionManager.StartTransaction();
 
             try
             {

@@ -21,7 +21,7 @@ namespace Entity_Functions
                 return null;
             }
 
-            Polyline pol = new Polyline();
+            using Polyline pol = new Polyline();
             try
             {
                 for (int i = 0; i < points_and_budges.Count; i++)
@@ -31,7 +31,7 @@ namespace Entity_Functions
                 pol.Closed = true;
                 DBObjectCollection dbObjectCollection = new DBObjectCollection();
                 dbObjectCollection.Add(pol);
-                Region pRegion = Region.CreateFromCurves(dbObjectCollection)[0] as Region;
+                using Region pRegion = Region.CreateFromCurves(dbObjectCollection)[0] as Region;
                 Solid3d pSolid = new Solid3d();
                 pSolid.Extrude(pRegion, height, 0);
                 return pSolid;
@@ -48,7 +48,7 @@ namespace Entity_Functions
         public static bool SolidInsert(Solid3d solid, Matrix3d transMatrix)
         {
             Database db = HostApplicationServices.WorkingDatabase;
-            Transaction trans = db.TransactionManager.StartTransaction();
+            using Transaction trans = db.TransactionManager.StartTransaction();
 
             try
             {
@@ -87,10 +87,10 @@ namespace Entity_Functions
 
             try
             {
-                Polyline3d pol = new Polyline3d(Poly3dType.SimplePoly, pointCollection, true);
+                using Polyline3d pol = new Polyline3d(Poly3dType.SimplePoly, pointCollection, true);
                 DBObjectCollection dbObjectCollection = new DBObjectCollection();
                 dbObjectCollection.Add(pol);
-                Region pRegion = Region.CreateFromCurves(dbObjectCollection)[0] as Region;
+                using Region pRegion = Region.CreateFromCurves(dbObjectCollection)[0] as Region;
                 Solid3d pSolid = new Solid3d();
                 pSolid.Extrude(pRegion, height, 0);
                 return pSolid;
@@ -122,7 +122,7 @@ namespace Entity_Functions
             }
 
             //create a solid out of it
-            Region region = (Region)shapeCol[0];
+            using Region region = (Region)shapeCol[0];
             solid = new Solid3d();
             solid.RecordHistory = true; //for future editing
             try
@@ -152,6 +152,7 @@ namespace Entity_Functions
             //create a region base on the polyline
             DBObjectCollection shapeCol = new DBObjectCollection();
             shapeCol = Region.CreateFromCurves(objCol);
+            foreach (DBObject segment in objCol) segment.Dispose();
 
             if (shapeCol.Count == 0)
             {
@@ -159,7 +160,7 @@ namespace Entity_Functions
             }
 
             //create a solid out of it
-            Region region = (Region)shapeCol[0];
+            using Region region = (Region)shapeCol[0];
             solid = new Solid3d();
             solid.RecordHistory = true; //for future editing
             try

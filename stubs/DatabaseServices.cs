@@ -111,7 +111,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
     }
 
-    public abstract class DBObject
+    public abstract class DBObject : System.IDisposable
     {
         public ObjectId ObjectId { get; internal set; }
 
@@ -124,6 +124,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Erase() => IsErased = true;
 
         public void UpgradeOpen()
+        {
+        }
+
+        // Nothing native stands behind an object here, so there is nothing to release.
+        public void Dispose()
         {
         }
 
