@@ -221,8 +221,8 @@ namespace Entity_Functions
                 v = v + normVec;
             }
 
-            Matrix3d Mat = Matrix3d.Displacement(v);
-            TransformEntity(ids, Mat, createNewCopy);
+            Matrix3d transMat = Matrix3d.Displacement(v);
+            TransformEntity(ids, transMat, createNewCopy);
         }
         /// <summary>
         /// Adds new entities to db's model space and commits; a null array throws, while an empty

@@ -14,9 +14,9 @@ namespace Entity_Functions
         /// Builds a closed polyline from the points and bulges and extrudes its region upward by
         /// height; fewer than three points, or any failure, returns null.
         /// </summary>
-        public static Solid3d CreateSolidFromPoints(double height, List<Tuple<Point2d, double>> points_and_budges)
+        public static Solid3d CreateSolidFromPoints(double height, List<Tuple<Point2d, double>> points_and_bulges)
         {
-            if (points_and_budges.Count < 3)
+            if (points_and_bulges.Count < 3)
             {
                 return null;
             }
@@ -24,9 +24,9 @@ namespace Entity_Functions
             using Polyline pol = new Polyline();
             try
             {
-                for (int i = 0; i < points_and_budges.Count; i++)
+                for (int i = 0; i < points_and_bulges.Count; i++)
                 {
-                    pol.AddVertexAt(i, points_and_budges[i].Item1, points_and_budges[i].Item2, 0, 0);
+                    pol.AddVertexAt(i, points_and_bulges[i].Item1, points_and_bulges[i].Item2, 0, 0);
                 }
                 pol.Closed = true;
                 DBObjectCollection dbObjectCollection = new DBObjectCollection();
@@ -104,7 +104,7 @@ namespace Entity_Functions
         /// Extrudes the circle's region by height and the taper angle; false means no region or a
         /// failed extrusion, and in that case solid may still hold an empty Solid3d.
         /// </summary>
-        public static bool TryCreateCylinder(Circle c, double height, double tapeAngle, out Solid3d solid)
+        public static bool TryCreateCylinder(Circle c, double height, double taperAngle, out Solid3d solid)
         {
             solid = null;
 
@@ -127,7 +127,7 @@ namespace Entity_Functions
             solid.RecordHistory = true; //for future editing
             try
             {
-                solid.Extrude(region, height, tapeAngle);
+                solid.Extrude(region, height, taperAngle);
             }
             catch
             {
@@ -136,7 +136,7 @@ namespace Entity_Functions
             
             return true;
         }
-        public static bool TryCreateExtrude(Polyline pPoly, double height, double tapeAngle, out Solid3d solid)
+        public static bool TryCreateExtrude(Polyline pPoly, double height, double taperAngle, out Solid3d solid)
         {
             solid = null;
 
@@ -165,7 +165,7 @@ namespace Entity_Functions
             solid.RecordHistory = true; //for future editing
             try
             {
-                solid.Extrude(region, height, tapeAngle);
+                solid.Extrude(region, height, taperAngle);
             }
             catch
             {
