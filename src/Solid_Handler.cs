@@ -113,8 +113,7 @@ namespace Entity_Functions
             //create a new region which account for the cylinder
             DBObjectCollection objCol = new DBObjectCollection();
             objCol.Add(c);
-            DBObjectCollection shapeCol = new DBObjectCollection();
-            shapeCol = Region.CreateFromCurves(objCol);
+            DBObjectCollection shapeCol = Region.CreateFromCurves(objCol);
 
             if (shapeCol.Count == 0)
             {
@@ -150,8 +149,7 @@ namespace Entity_Functions
             pPoly.Explode(objCol);
 
             //create a region base on the polyline
-            DBObjectCollection shapeCol = new DBObjectCollection();
-            shapeCol = Region.CreateFromCurves(objCol);
+            DBObjectCollection shapeCol = Region.CreateFromCurves(objCol);
             foreach (DBObject segment in objCol) segment.Dispose();
 
             if (shapeCol.Count == 0)
